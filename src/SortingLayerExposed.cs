@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SortingLayerExposed : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
