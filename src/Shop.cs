@@ -145,6 +145,7 @@ public class Shop : MonoBehaviour
     public void Unlock()
     {
         var item = items[SelectedIndex];
+        var price = item.coinsRequired;
         // Coins are deducted before Unlocked zeroes coinsRequired; reversing them would charge
         // nothing.
         Stats.Instance.Coins -= item.coinsRequired;
@@ -152,8 +153,7 @@ public class Shop : MonoBehaviour
         ItemScrolled(item);
         lockModel.SetActive(false);
         item.GetComponent<Renderer>().material = materials[0];
-        // Logged after the price is zeroed, so the recorded amount is always 0.
-        GameAnalytics.NewResourceEvent(GAResourceFlowType.Sink, "Coins", item.coinsRequired, "Character", "CH-" + item.id);
+        GameAnalytics.NewResourceEvent(GAResourceFlowType.Sink, "Coins", price, "Character", "CH-" + item.id);
 
     }
 

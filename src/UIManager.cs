@@ -123,7 +123,7 @@ public class UIManager : MonoBehaviour
         GameManager.Instance.CameraTarget = shopMenu.transform;
 
         // Reflects the selected item until a scroll event updates the button.
-        unlockButton.interactable = !Shop.Instance.SelectedItem.Unlocked;
+        unlockButton.interactable = !Shop.Instance.SelectedItem.Unlocked && GameManager.Instance.EnoughCoins;
         testDriveButton.gameObject.SetActive(false);
 
         GameAnalyticsSDK.GameAnalytics.NewDesignEvent("UI-Tap:ShopButton:Success");

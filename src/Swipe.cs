@@ -1,0 +1,8 @@
+public enum Swipe
+{
+    None,
+    Up,
+    Down,
+    Left,
+    Right
+}
