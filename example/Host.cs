@@ -31,7 +31,7 @@ public static class Host
             {
                 Run(line);
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            catch (Exception e)
             {
                 Console.WriteLine("Can't do '" + line.Trim() + "': " + e.Message);
             }
@@ -181,7 +181,7 @@ public static class Host
         foreach (var tile in ahead)
         {
             var on = Engine.objects.Where(o => o.activeInHierarchy && (o.GetComponent<Coin>() || o.GetComponent<Hurdle>()))
-                .Where(o => Math.Abs(o.transform.position.x - tile.transform.position.x) < 1 && Math.Abs(o.transform.position.z - tile.transform.position.z) < 1);
+                .Where(o => (o.transform.position - tile.transform.position).magnitude < 1.5f);
             Console.WriteLine("  tile at " + tile.transform.position + string.Concat(on.Select(o => " + " + o.name)));
         }
     }

@@ -65,7 +65,8 @@ public static class Scene
         knocker.AddComponent<Zapper>();
         var spike = Make("Spike", knocker.transform, Vector3.zero);
         spike.tag = "Hurdle";
-        Box(spike, Vector3.one * 0.5f, false);
+        // Tall enough to strike a tile that is still rising.
+        Box(spike, new Vector3(0.5f, 2, 0.5f), false);
         spike.AddComponent<Rigidbody>().isKinematic = true;
         Add<Pooler>(Make("Pooler", null, Vector3.zero), "amount", 3, "coinObject", coin, "hurdlesToPool", new[] { zapper, knocker });
 

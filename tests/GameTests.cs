@@ -222,6 +222,17 @@ public class GameTests
     }
 
     [Fact]
+    public void NoThanksEndsTheRun()
+    {
+        Straight();
+        RunOffThePath("2");
+        Do("wait 0.5", "click No Thanks", "wait 1");
+        Assert.False(Active("Revive Menu"));
+        Assert.True(Active("Game Over"));
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
     public void ReviveNeedsTwoRecordedTiles()
     {
         Straight();
@@ -510,28 +521,38 @@ public class GameTests
     }
 
     [Fact]
-    public void PathTurnsWithDifficultyAndStaysOnScreen()
+    public void PathTurnsWithDifficultyStaysOnScreenAndPutsHurdlesOnStraightRuns()
     {
         foreach (var difficulty in new[] { 0, 1 })
         {
             Load();
-            Straight(hurdles: 1);
+            Straight();
             GameManager.Instance.DifficultyFactor = difficulty;
             Do("click Play", "wait 1");
-            var hurdles = Engine.objects.Count(o => o.activeInHierarchy && o.GetComponent<Hurdle>()) + Tiles().Count(t => t.transform.position.y < -0.5f);
-            Assert.Equal(difficulty == 0 ? 0 : 11, Turns());
-            Assert.True(difficulty == 0 ? hurdles > 0 : hurdles == 0);
+            Assert.Equal(difficulty * 11, Turns());
         }
         Load();
         GameManager.Instance.DifficultyFactor = 0;
+        GameManager.Instance.hurdleChance = 1;
         Do("click Play", "wait 1");
         Assert.True(Turns() > 0);
         Assert.All(Tiles(), t => Assert.InRange(t.viewPortPoint.x, 0.09f, 0.86f));
+        // A hurdle stands on, or has knocked down, the middle tile of three in a line.
+        var spots = Tiles().Select(t => Flat(t.transform.position)).Append(Vector3.zero).ToArray();
+        var hurdles = Engine.objects.Where(o => o.activeInHierarchy && o.GetComponent<Hurdle>()).Select(o => o.transform.position)
+            .Concat(Tiles().Where(t => t.transform.position.y < -0.5f).Select(t => t.transform.position)).Select(Flat).ToArray();
+        Assert.NotEmpty(hurdles);
+        Assert.All(hurdles, h => Assert.Contains(new[] { Vector3.forward, Vector3.left }, d => spots.Contains(h + d * 2) && spots.Contains(h - d * 2)));
+    }
+
+    static Vector3 Flat(Vector3 position)
+    {
+        return new Vector3(position.x, 0, position.z);
     }
 
     static int Turns()
     {
-        var path = Tiles().Select(t => new Vector3(t.transform.position.x, 0, t.transform.position.z)).OrderBy(p => p.z - p.x).Prepend(Vector3.zero).ToArray();
+        var path = Tiles().Select(t => Flat(t.transform.position)).OrderBy(p => p.z - p.x).Prepend(Vector3.zero).ToArray();
         return Enumerable.Range(2, path.Length - 2).Count(i => path[i] - path[i - 1] != path[i - 1] - path[i - 2]);
     }
 }

@@ -126,7 +126,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public void Play() { Debug.Log("Effect: " + name + " at " + transform.position); }
+        public void Play() { Debug.Log("Effect: " + name); }
     }
 
     public class AudioSource : Behaviour
