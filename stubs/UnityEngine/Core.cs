@@ -200,7 +200,7 @@ namespace UnityEngine
         public static int Range(int min, int max) { return random.Next(min, max); }
     }
 
-    public enum KeyCode { None, Space, Escape, Return }
+    public enum KeyCode { None, Space, Escape }
 
     // The host sets this state for each frame; Engine.Step ends the frame.
     public static class Input
