@@ -57,7 +57,7 @@ namespace UnityEngine
             foreach (var box in Engine.Colliders().Where(c => (1 << c.gameObject.layer & layerMask) != 0))
             {
                 float near = float.MinValue, far = float.MaxValue;
-                Vector3 low = box.Center - box.Extents, high = box.Center + box.Extents;
+                Vector3 center = box.Center, extents = box.Extents, low = center - extents, high = center + extents;
                 var hit = true;
                 for (var axis = 0; axis < 3 && hit; axis++)
                 {
@@ -86,7 +86,7 @@ namespace UnityEngine
         // The active camera tagged MainCamera.
         public static Camera main
         {
-            get { return Engine.objects.Where(o => o.activeInHierarchy && o.CompareTag("MainCamera")).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c); }
+            get { return Engine.ActiveComponents().OfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
         }
 
         // Orthographic: x and y from 0 to 1 across the view, z the distance in front.
