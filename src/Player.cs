@@ -156,7 +156,6 @@ public class Player : MonoBehaviour
         scaleFactor = transform.lossyScale.x;
 
 
-        UIManager.OnPlay += Play;
         initialPosition = transform.position;
     }
 

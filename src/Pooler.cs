@@ -30,7 +30,7 @@ public class Pooler : MonoBehaviour
     {
         get
         {
-            return pooledCoins.Count > 0;
+            return pooledCoins.Exists(coin => !coin.gameObject.activeSelf);
         }
     }
 

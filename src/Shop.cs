@@ -217,6 +217,7 @@ public class Shop : MonoBehaviour
         }
 
         items[randomIndex].Unlocked = true;
+        items[randomIndex].GetComponent<Renderer>().material = materials[0];
 
     }
 

@@ -119,8 +119,8 @@ public class TileManager : MonoBehaviour
             chain.Clear();
         }
 
-        // Coins land on the first tile of an unfinished run.
-        if (GameManager.Instance.ShallReward && chain.Count > 0)
+        // Coins land on the first tile of an unfinished run, once.
+        if (GameManager.Instance.ShallReward && chain.Count == 1)
         {
             var coin = Pooler.Instance.GetPooledCoin();
             if (coin)
