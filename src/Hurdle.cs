@@ -18,7 +18,7 @@ public abstract class Hurdle : MonoBehaviour
     /// <summary>
     /// Called by the tile that this hurdle knocked down.
     /// </summary>
-    public void OnImapct()
+    public void OnImpact()
     {
         Pooler.Instance.ReturnTheUsedItem(id, this);
     }

@@ -12,7 +12,7 @@ public class Leaderboards : MonoBehaviour
         instance = this;
     }
 
-    public void AddScoreToLeaderBorad(int score)
+    public void AddScoreToLeaderboard(int score)
     {
         Social.ReportScore(score, GPGSIds.leaderboard_high_scores, success => print("Leaderboard post of " + score + (success ? " succeeded" : " failed")));
     }

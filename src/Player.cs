@@ -18,7 +18,7 @@ public class Player : MonoBehaviour
     public LayerMask collisionMask;
     public ParticleSystem pickupEffect, hitEffect;
     public GameObject model;
-    float jumpHieght;
+    float jumpHeight;
 
     Tile lastCollidedTile;
 
@@ -77,7 +77,7 @@ public class Player : MonoBehaviour
                 if (!reversedOnce && AdManager.Instance.RewardedAvailable && TimeReversal.Instance.ReversalPossible)
                 {
                     print("Ad Available");
-                    AdManager.Instance.RewardedVideoCompleted = (OnRewardedVidoCompleted);
+                    AdManager.Instance.RewardedVideoCompleted = (OnRewardedVideoCompleted);
                     GameManager.Instance.ShowRevivePanel();
                     
                 }
@@ -212,25 +212,25 @@ public class Player : MonoBehaviour
 
     void ApplyInput()
     {
-        direction.y = jumpHieght;
+        direction.y = jumpHeight;
         transform.Translate(direction * (speed * Time.deltaTime));
 
         // Height falls by speed per second; e.g. a maxJumpHeight of 2 at speed 4 decays in half a
         // second.
-        if (jumpHieght > 0 && !Standing)
+        if (jumpHeight > 0 && !Standing)
         {
-            jumpHieght -= Time.deltaTime * speed;
+            jumpHeight -= Time.deltaTime * speed;
         }
 
-        if (jumpHieght < 0)
+        if (jumpHeight < 0)
         {
-            jumpHieght = 0f;
+            jumpHeight = 0f;
         }
 
         if (jumping)
         {
             // Roll completes a full turn as jump height falls to zero.
-            rollAngle = Mathf.Lerp(rollAngle, 360, (Math.Abs(maxJumpHeight - jumpHieght) / maxJumpHeight));
+            rollAngle = Mathf.Lerp(rollAngle, 360, (Math.Abs(maxJumpHeight - jumpHeight) / maxJumpHeight));
             sway.rollAngle = rollAngle;
         }
     }
@@ -265,8 +265,8 @@ public class Player : MonoBehaviour
         rollAngle = 0f;
         jumping = true;
         Standing = false;
-        jumpHieght = maxJumpHeight;
-        direction.y = jumpHieght;
+        jumpHeight = maxJumpHeight;
+        direction.y = jumpHeight;
 
         SoundsManager.Instance.PlayOneShot(SFX_TYPE.Jump);
     }
@@ -307,7 +307,7 @@ public class Player : MonoBehaviour
         Debug.DrawLine(transform.position, transform.position + Vector3.down * rayLength);
         // The ground counts only after the jump height is spent, so leaving a tile does not
         // register as landing.
-        return (Physics.Raycast(transform.position, transform.up * -1, rayLength, collisionMask) && jumpHieght <= 0);
+        return (Physics.Raycast(transform.position, transform.up * -1, rayLength, collisionMask) && jumpHeight <= 0);
     }
 
     public void Die()
@@ -392,7 +392,7 @@ public class Player : MonoBehaviour
         TimeReversal.Instance.ReversalCompleted += OnReversalCompleted;
         // Assigned rather than subscribed, so it replaces any handler the shop set for a test
         // drive.
-        AdManager.Instance.RewardedVideoCompleted = (OnRewardedVidoCompleted);
+        AdManager.Instance.RewardedVideoCompleted = (OnRewardedVideoCompleted);
     }
 
     void OnDisable()
@@ -403,7 +403,7 @@ public class Player : MonoBehaviour
         TimeReversal.Instance.ReversalCompleted -= OnReversalCompleted;
     }
 
-    void OnRewardedVidoCompleted()
+    void OnRewardedVideoCompleted()
     {
         // Restored to normal speed in case the revive panel paused the game.
         Time.timeScale = 1;

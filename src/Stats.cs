@@ -37,7 +37,7 @@ public class Stats : MonoBehaviour
             if (score > HighScore)
             {
                 HighScore = score;
-                Leaderboards.instance.AddScoreToLeaderBorad(HighScore);
+                Leaderboards.instance.AddScoreToLeaderboard(HighScore);
             }
 
             if (OnScoreChange != null)

@@ -42,7 +42,7 @@ public class Tile : MonoBehaviour
 		if (other.gameObject.CompareTag("Hurdle"))
 		{
 			FallDown(true);
-			other.gameObject.GetComponentInParent<Hurdle>().OnImapct();
+			other.gameObject.GetComponentInParent<Hurdle>().OnImpact();
 		}
 	}
 
