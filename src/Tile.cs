@@ -140,8 +140,8 @@ public class Tile : MonoBehaviour
 
 	IEnumerator FallDownOverTime(bool reset) 
 	{
-		// 0.00025 × 100 = 0.025 s delay, then the tile sinks about 14 units over two seconds.
-		yield return new WaitForSeconds(0.00025f * 100f);
+		// A 0.025 s delay, then the tile sinks about 14 units over two seconds.
+		yield return new WaitForSeconds(0.025f);
 
 		var limit = 2f;
 		var elapsedTime = 0f;

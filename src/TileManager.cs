@@ -157,7 +157,7 @@ public class TileManager : MonoBehaviour
         foreach (Tile tile in tiles)
         {
             tile.Reset();
-            yield return new WaitForSeconds(0.00025f * 100f);
+            yield return new WaitForSeconds(0.025f);
         }
     }
 
@@ -192,8 +192,7 @@ public class TileManager : MonoBehaviour
         foreach (var data in discardedData)
         {
             print("Discarding " + data.tile.name);
-            // 0.0025 × 20 = 0.05 s between discarded tiles.
-            yield return new WaitForSeconds(0.0025f * 20f);
+            yield return new WaitForSeconds(0.05f);
             data.tile.Expired = true;
         }
     }

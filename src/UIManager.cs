@@ -63,7 +63,7 @@ public class UIManager : MonoBehaviour
 
 	public void Retry()
 	{
-        Fader.Instance.Flash(0.01f, 0.25f * 8, null);
+        Fader.Instance.Flash(0.01f, 2f, null);
 
 		// Restores time in case a pause or the revive panel froze it.
 		Time.timeScale = 1f;
@@ -114,7 +114,7 @@ public class UIManager : MonoBehaviour
 	{
         coinsText.text = Stats.Instance.Coins.ToString();
 
-        Fader.Instance.Flash(0.15f, 0.25f * 8, null);
+        Fader.Instance.Flash(0.15f, 2f, null);
 
         shopMenu.SetActive(true);
         mainMenuPanel.SetActive(false);
@@ -141,7 +141,7 @@ public class UIManager : MonoBehaviour
 	{
         AdManager.Instance.ShowInterstitial();
 
-        Fader.Instance.Flash(0.1f, 0.25f * 8, null);
+        Fader.Instance.Flash(0.1f, 2f, null);
 
         GameManager.Instance.CameraTarget = null;
 	}
