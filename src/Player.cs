@@ -77,7 +77,7 @@ public class Player : MonoBehaviour
                 if (!reversedOnce && AdManager.Instance.RewardedAvailable && TimeReversal.Instance.ReversalPossible)
                 {
                     print("Ad Available");
-                    AdManager.Instance.RewardedVideoCompleted = (OnRewardedVideoCompleted);
+                    AdManager.Instance.RewardedVideoCompleted = OnRewardedVideoCompleted;
                     GameManager.Instance.ShowRevivePanel();
                     
                 }
@@ -392,7 +392,7 @@ public class Player : MonoBehaviour
         TimeReversal.Instance.ReversalCompleted += OnReversalCompleted;
         // Assigned rather than subscribed, so it replaces any handler the shop set for a test
         // drive.
-        AdManager.Instance.RewardedVideoCompleted = (OnRewardedVideoCompleted);
+        AdManager.Instance.RewardedVideoCompleted = OnRewardedVideoCompleted;
     }
 
     void OnDisable()

@@ -173,7 +173,7 @@ public class Shop : MonoBehaviour
         GameAnalytics.NewDesignEvent("UI-Tap:TryCharacterForAdButton:TryingToTestDrive");
         if (AdManager.Instance.RewardedAvailable)
         {
-            AdManager.Instance.RewardedVideoCompleted = (OnVideoCompleted);
+            AdManager.Instance.RewardedVideoCompleted = OnVideoCompleted;
             AdManager.Instance.ShowRewardedVideoAd();
         }
         else
@@ -227,7 +227,7 @@ public class Shop : MonoBehaviour
         GameManager.Instance.CameraTarget = null;
         GameManager.Instance.SetModelAt(SelectedIndex);
 
-        GameAnalytics.NewDesignEvent("UI-Tap:CharacterSelected:" + (SelectedItem.Name));
+        GameAnalytics.NewDesignEvent("UI-Tap:CharacterSelected:" + SelectedItem.Name);
     }
 
     void OnTriggerEnter(Collider target)

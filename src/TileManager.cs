@@ -56,7 +56,6 @@ public class TileManager : MonoBehaviour
     void SetTileOnGrid(Tile tile) 
     {
         var value = Randomizer.GetBiasedRandomNumber(0f, 1f, 0.5f);
-        var scaleFactor = Vector3.zero;
         // A higher DifficultyFactor makes turns more likely. The path only switches between
         // forward and left.
         var direction = value > GameManager.Instance.DifficultyFactor ? lastDirection : (lastDirection == Vector3.forward ? Vector3.left : Vector3.forward);
@@ -78,7 +77,6 @@ public class TileManager : MonoBehaviour
             }
         }
 
-        var newTileScale = referenceTile.lossyScale + scaleFactor;
         var newTilePosition = referencePositon + direction * 2f;
 
         tile.direction = direction;
